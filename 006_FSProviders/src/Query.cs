@@ -49,9 +49,9 @@ namespace FSProviders
         try
         {
           reader=new StreamReader(queryName);
-          // The stored text carries no type or timeout, so every load comes back as Select with
+          // The stored text carries no type or timeout, so every load comes back as SELECT with
           // 30.
-          return new Models.Query(reader.ReadToEnd(),Models.Query.QueryType.Select,30);
+          return new Models.Query(reader.ReadToEnd(),Models.Query.QueryType.SELECT,30);
         }
         catch (Exception e)
         {

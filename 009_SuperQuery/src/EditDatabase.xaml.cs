@@ -1,9 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using SuperQuery.Presenters;
+using Presenters;
 using Views;
-using SuperQuery.Models;
-using SuperQuery.SqlStatements;
+using Models;
 
 namespace SuperQuery
 {

@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Collections.Generic;
-using SuperQuery.Views;
-using SuperQuery.Presenters;
-using SuperQuery.Models;
+using Views;
+using Presenters;
+using Models;
 
 namespace SuperQuery
 {

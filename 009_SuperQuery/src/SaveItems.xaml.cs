@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Views;
-using SuperQuery.Presenters;
+using Presenters;
 
 namespace SuperQuery
 {

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Windows.Data;
-using SuperQuery.Models;
+using Models;
 
 namespace SuperQuery.Converters
 {

@@ -5,14 +5,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using SuperQuery.Util;
 using System.ComponentModel;
 using System.Data.SqlClient;
 using SuperQuery.UserControls.ToolBars;
 using Microsoft.Win32;
 using System.Xml.Serialization;
-using SuperQuery.Models;
-using SuperQuery.Presenters;
+using Models;
+using Presenters;
 using Views;
 using System.Windows.Threading;
 

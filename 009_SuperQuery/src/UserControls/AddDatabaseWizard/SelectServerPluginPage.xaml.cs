@@ -7,9 +7,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WizardControl.Views;
 using WizardControl;
-using SuperQuery.Presenters;
+using Presenters;
 using Views;
-using SuperQuery.Models;
+using Models;
 
 namespace SuperQuery.UserControls.AddDatabaseWizard
 {

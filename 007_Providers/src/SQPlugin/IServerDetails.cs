@@ -1,0 +1,12 @@
+using Models;
+
+namespace SQPlugin
+{
+    public interface IServerDetails
+    {
+        /// <summary>
+        /// A server built from what the user entered.
+        /// </summary>
+        Server GetServerDetails();
+    }
+}
