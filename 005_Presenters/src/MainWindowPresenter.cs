@@ -299,7 +299,7 @@ namespace Presenters
                 try {
                     // The configured value is passed to the shell, so it may be a file, a help
                     // file or anything else it can open.
-                    System.Diagnostics.Process.Start(help);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(help) { UseShellExecute = true });
                 } catch (Exception ex) {
                     ViewManager.ViewFactory.DisplayError(string.Format("Unable to load help due to the following error:\n\n{0}", ex.Message), "SuperQuery Help Error");
                 }

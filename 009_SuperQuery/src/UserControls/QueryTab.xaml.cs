@@ -41,6 +41,7 @@ namespace SuperQuery.UserControls
         /// These back the bindings in QueryTab.xaml, whose DataContext is the control itself, so
         /// renaming a registration name breaks the matching Binding path without any compile error.
         /// </summary>
+        private static readonly DependencyProperty LoadedQueryProperty = DependencyProperty.Register("LoadedQuery", typeof(Query), typeof(QueryTab), new UIPropertyMetadata(null));
         private static readonly DependencyProperty QueryNameProperty = DependencyProperty.Register("QueryName", typeof(string), typeof(QueryTab), new UIPropertyMetadata(string.Empty));
         private static readonly DependencyProperty SelectedResultProperty = DependencyProperty.Register("SelectedResult", typeof(QueryResult), typeof(QueryTab), new UIPropertyMetadata(null));
         private static readonly DependencyProperty EditorEnabledProperty = DependencyProperty.Register("EditorEnabled", typeof(bool), typeof(QueryTab), new UIPropertyMetadata(true));
@@ -58,11 +59,19 @@ namespace SuperQuery.UserControls
         #region IQueryView Members
 
         /// <summary>
+        /// The query text box and the query toolbar's type and timeout boxes are bound to this
+        /// query.
+        /// </summary>
+        public Query LoadedQuery
+        {
+            get { return (Query)GetValue(LoadedQueryProperty); }
+            set { SetValue(LoadedQueryProperty, value); }
+        }
+
+        /// <summary>
         /// Plain CLR properties, unlike those above, raise no change notification, so bound
         /// controls do not refresh when code sets them.
         /// </summary>
-        public Query LoadedQuery { get; set; }
-
         public bool IsDirty { get; set; }
 
         /// <summary>

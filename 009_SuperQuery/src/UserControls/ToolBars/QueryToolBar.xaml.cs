@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using Models;
 
 namespace SuperQuery.UserControls.ToolBars
 {
@@ -15,6 +16,9 @@ namespace SuperQuery.UserControls.ToolBars
         public QueryToolBar()
         {
             InitializeComponent();
+            // The type and timeout boxes bind to the LoadedQuery of the query tab holding this
+            // toolbar.
+            cboTypeOfQuery.ItemsSource = Enum.GetValues(typeof(Query.QueryType));
             // The handler ignores its arguments. It is called once with nulls so the initial
             // button states match Enabled before any change event fires.
             EnabledChanged(null, null);
