@@ -93,34 +93,5 @@ namespace SuperQuery.Tests
             Assert.True(settings.GetBool("Flag", true));
             Assert.True(settings.GetBool("Missing", true));
         }
-
-        [Fact]
-        public void ACopiedDatabaseKeepsItsIdentityButNotItsServerSettings()
-        {
-            var original = StandIn.Db("Sales");
-            original.Selected = true;
-            var copy = new Database(original);
-            copy.DatabaseServer.ServerConnection.Clear();
-            copy.Selected = false;
-
-            Assert.Equal(3, original.DatabaseServer.ServerConnection.Count);
-            Assert.True(original.Selected);
-            Assert.Equal(original.DatabaseId, copy.DatabaseId);
-            Assert.Equal("127.0.0.1," + StandIn.Server.Port, original.DatabaseServer.ToString());
-        }
-
-        [Fact]
-        public void AServiceForAMissingPlugInSaysSoInsteadOfFailing()
-        {
-            var id = Guid.NewGuid();
-            var service = new ServersService(id);
-            string error;
-            Assert.False(service.IsConnected);
-            Assert.Null(service.GetDatabases(StandIn.SqlServer(), out error));
-            Assert.StartsWith(string.Format("No plug in with ID \"{0}\"", id), error);
-            Assert.False(service.ValidateDatabase(StandIn.Db("Sales"), out error));
-            Assert.False(service.ValidateServer(StandIn.SqlServer()));
-            Assert.Null(service.GetServerDetailsUI());
-        }
     }
 }

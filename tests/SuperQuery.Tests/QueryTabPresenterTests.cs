@@ -186,9 +186,14 @@ namespace SuperQuery.Tests
         public void TheWizardShowsWhyAServersDatabasesCannotBeListed()
         {
             var page = new DialogView { AvailableDatabases = new List<Database> { StandIn.Db("Old") } };
-            new SelectDatabasesPresenter(page, null).LoadAvailableDatabases(StandIn.SqlServer("wrong"));
+            var selectDatabases = new SelectDatabasesPresenter(page, null);
+            selectDatabases.LoadAvailableDatabases(StandIn.SqlServer("wrong"));
             Assert.Empty(page.AvailableDatabases);
             Assert.Contains("Login failed", Assert.Single(Factory.Errors));
+
+            var lost = Lost().DatabaseServer;
+            selectDatabases.LoadAvailableDatabases(lost);
+            Assert.StartsWith(string.Format("No plug in with ID \"{0}\"", lost.ServerID), Factory.Errors[1]);
         }
 
         [Fact]
@@ -218,11 +223,13 @@ namespace SuperQuery.Tests
             {
                 var edit = new EditDatabasePresenter(new DialogView(), liveDatabase);
                 edit.LoadData();
+                var form = (EditDatabaseUI)edit.UserInterface;
+                form.Entered["Password"] = "still wrong";
                 Assert.False(edit.ValidateDatabase());
                 Assert.Contains("Login failed", Assert.Single(Factory.Errors));
-
-                ((EditDatabaseUI)edit.UserInterface).Entered["Password"] = StandInFixture.Password;
                 Assert.Equal("wrong", liveDatabase.DatabaseServer.ServerConnection["Password"]);
+
+                form.Entered["Password"] = StandInFixture.Password;
                 Assert.True(edit.ValidateDatabase());
                 edit.UpdateLiveDatabase();
             };
