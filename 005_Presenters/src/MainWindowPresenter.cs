@@ -75,6 +75,7 @@ namespace Presenters
                     if (newTab != null) {
                         //add the tab loaded with the details of the query
                         View.Queries.Add(newTab);
+                        NewDatabaseList(newTab);
 
                         //load the query details
                         newTab.LoadedQuery = theQuery;
@@ -222,6 +223,7 @@ namespace Presenters
             if (newTab != null) {
                 //add the tab loaded with a defaary query
                 View.Queries.Add(newTab);
+                NewDatabaseList(newTab);
 
                 //load the query details
                 newTab.LoadedQuery = new Query(string.Empty, Query.QueryType.SELECT, 30);

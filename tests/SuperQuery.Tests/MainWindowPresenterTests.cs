@@ -146,7 +146,6 @@ namespace SuperQuery.Tests
         [Fact]
         public void ASavedDatabaseListOpensAgain_SaveAsAlwaysAsks()
         {
-            m_Presenter.NewDatabaseList(Tab);
             Tab.DatabaseList.Add(StandIn.Db("Sales"));
             Factory.FileToSave = PathOf("servers.dbl");
             m_Presenter.SaveDatabaseList(Tab, false);
