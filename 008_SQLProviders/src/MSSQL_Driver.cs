@@ -175,6 +175,7 @@ namespace SQLProviders
                 {
                     errorMsg = ex.Message;
                     connOpenOk = false;
+                    success = false;
                 }
 
                 if (connOpenOk)

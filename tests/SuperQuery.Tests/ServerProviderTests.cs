@@ -66,6 +66,10 @@ namespace SuperQuery.Tests
             Assert.False(failed.QuerySucceeded);
             Assert.Contains("no such table: Missing", failed.ErrorMessage);
 
+            var refused = m_Provider.RunQuery(StandIn.Db("Sales", "wrong"), new Query("SELECT 1\nGO\nSELECT 2", Query.QueryType.OTHER, 30));
+            Assert.False(refused.QuerySucceeded);
+            Assert.Contains("Login failed for user 'sa'", refused.ErrorMessage);
+
             var ids = (DataTable)Run("Sales", "SELECT Id FROM Orders ORDER BY Id", Query.QueryType.SELECT).Result;
             Assert.Equal(new object[] { 1L, 2L }, ids.Rows.Cast<DataRow>().Select(row => row[0]));
         }
