@@ -202,7 +202,15 @@ namespace SQLProviders
                                 errorMsg = ex.Message;
                                 // The first failing batch rolls back everything and stops, so
                                 // later batches never run.
-                                trans.Rollback();
+                                try
+                                {
+                                    trans.Rollback();
+                                }
+                                catch (Exception)
+                                {
+                                    // The server may already have ended the transaction; the
+                                    // batch's error is the one reported.
+                                }
                                 success = false;
                                 break;
                             }
@@ -210,7 +218,15 @@ namespace SQLProviders
                     }
                     if (success)
                     {
-                        trans.Commit();
+                        try
+                        {
+                            trans.Commit();
+                        }
+                        catch (Exception ex)
+                        {
+                            errorMsg = ex.Message;
+                            success = false;
+                        }
                     }
                 }
                 // Also reached when Open failed, in which case the state is not Open and nothing

@@ -115,9 +115,8 @@ namespace SQLProviders
                 {
                     DataSet ds = driver.ExecuteQuery(query.QueryText, out errorMsg, query.TimeOut);
                      
-                    // A select that returns no rows fails this check too, so an empty result
-                    // reaches the caller as an error result with an empty message.
-                    if (MSSQL_Driver.CheckDataset(ds))
+                    // A select that returns no rows still succeeds, with an empty table.
+                    if ((ds != null) && (ds.Tables.Count > 0))
                     {
                         queryResult = new QueryResult(ds.Tables[0], database.DatabaseId);
                     }

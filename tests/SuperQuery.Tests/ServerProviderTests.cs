@@ -36,7 +36,7 @@ namespace SuperQuery.Tests
         }
 
         [Fact]
-        public void ASelectGivesItsRows_AnEmptyOneFailsWithNoMessage_ABadOneWithTheServersMessage()
+        public void ASelectGivesItsRows_AnEmptyOneNoRows_ABadOneFailsWithTheServersMessage()
         {
             Assert.True(Run("Stock", "CREATE TABLE Items (Id INTEGER, Name TEXT, Price REAL); INSERT INTO Items VALUES (1, 'Bolt', 0.25), (2, NULL, NULL)", Query.QueryType.OTHER).QuerySucceeded);
 
@@ -47,8 +47,8 @@ namespace SuperQuery.Tests
             Assert.Equal(new object[] { 2L, System.DBNull.Value, System.DBNull.Value }, table.Rows[1].ItemArray);
 
             var empty = Run("Stock", "SELECT * FROM Items WHERE Id > 5", Query.QueryType.SELECT);
-            Assert.False(empty.QuerySucceeded);
-            Assert.Equal("", empty.ErrorMessage);
+            Assert.True(empty.QuerySucceeded);
+            Assert.Empty(Assert.IsType<DataTable>(empty.Result).Rows);
 
             var bad = Run("Stock", "SELECT * FROM Nowhere", Query.QueryType.SELECT);
             Assert.False(bad.QuerySucceeded);
@@ -72,6 +72,10 @@ namespace SuperQuery.Tests
 
             var ids = (DataTable)Run("Sales", "SELECT Id FROM Orders ORDER BY Id", Query.QueryType.SELECT).Result;
             Assert.Equal(new object[] { 1L, 2L }, ids.Rows.Cast<DataRow>().Select(row => row[0]));
+
+            var commitFailed = Run("Sales", "CREATE TABLE Lines (Id INTEGER)\nGO\nCOMMIT", Query.QueryType.OTHER);
+            Assert.False(commitFailed.QuerySucceeded);
+            Assert.Contains("cannot commit", commitFailed.ErrorMessage);
         }
 
         [Fact]
