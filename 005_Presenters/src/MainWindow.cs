@@ -223,20 +223,20 @@ namespace Presenters
         {
             if (query != null && View.Queries.Contains(query))
             {
-                // Stays true unless the user cancels the save prompt, in which case the tab
-                // remains open.
+                // Stays true unless the user cancels the save prompt or the save, or the save
+                // fails, in which case the tab remains open.
                 bool qDirty = true;
 
                 if (query.IsDirty)
                 {
                     bool? choice = View.AskQuestion(string.Format("\"{0}\" is not saved.\n\nSave now?", query.QueryName), "Query not saved", true);
-                    // The prompt returns true for save, false to discard and null for cancel; only
-                    // a null result blocks the close.
+                    // The prompt returns true for save, false to discard and null for cancel; a
+                    // null result blocks the close.
                     if (choice != null && (bool)choice)
                     {
-                        // If this save fails or its dialog is cancelled, the tab still closes and
-                        // the unsaved changes are lost.
+                        // A failed or cancelled save leaves the query dirty, so the tab stays open.
                         SaveQuery(query, false);
+                        qDirty = !query.IsDirty;
                     }
                     else if (choice == null)
                     {
@@ -338,6 +338,13 @@ namespace Presenters
                         else if ((bool)choice)
                         {
                             SaveQuery(query, false);
+                            // A failed or cancelled save leaves the query dirty and stops the close
+                            // as a cancel does.
+                            if (query.IsDirty)
+                            {
+                                okToClose = false;
+                                break;
+                            }
                         }
                     }
                 }

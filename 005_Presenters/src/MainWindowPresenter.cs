@@ -247,12 +247,10 @@ namespace Presenters
                 if (query.IsDirty) {
                     //ask whether the user wants to save
                     bool? save = ViewManager.ViewFactory.AskQuestion(string.Format("\"{0}\" is not saved.\n\nSave now?", query.QueryName), "Query not saved", true);
-                    // Answering no closes without saving; only a cancelled question keeps the tab
-                    // open.
+                    // Answering no closes without saving; a cancelled question keeps the tab open.
                     if (save.HasValue && save.Value) {
-                        // The save result is ignored, so the tab still closes if the save fails or
-                        // its dialog is cancelled.
-                        SaveQuery(query, false);
+                        // A failed or cancelled save keeps the tab open too.
+                        success = SaveQuery(query, false) == true;
                     } else {
                         //User cancelled
                         if (!save.HasValue) {
@@ -338,9 +336,8 @@ namespace Presenters
                 if (dirtyItems != null) {
                     foreach (IQueryView queryTab in dirtyItems) {
                         bool? save = SaveQuery(queryTab, false);
-                        // Only a cancelled save dialog stops closing; a failed save still lets the
-                        // application close.
-                        if (!save.HasValue) {
+                        // A cancelled save dialog or a failed save stops closing.
+                        if (save != true) {
                             abort = false;
                         }
                     }

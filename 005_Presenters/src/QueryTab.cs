@@ -206,6 +206,12 @@ namespace Presenters
 
         private void runQuery_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // An error that stopped the run is shown
+            if (e.Error != null)
+            {
+                m_MainWindowPresenter.View.DisplayError(string.Format("The query stopped due to the following error:\n\n{0}", e.Error.Message), "Run Query Error");
+            }
+
             // Re-enable the editor form so the user can run more queries
             View.EditorEnabled = true;
         }

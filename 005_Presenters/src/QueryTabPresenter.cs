@@ -70,8 +70,8 @@ namespace Presenters
         /// Stops the current query from running if it is currently running
         /// </summary>
            public void StopQuery() {
-            // Does nothing if no query has ever been started on this tab.
-            if (m_RunQuery != null) {
+            // Does nothing unless a query is running on this tab.
+            if (m_RunQuery != null && m_RunQuery.IsBusy) {
                 //Cancel the thread
                 m_RunQuery.CancelAsync();
                 // Cancellation is only checked between databases, so the current database finishes
@@ -196,8 +196,8 @@ namespace Presenters
             Guid pluginID = View.SelectedPluginID;
             List<Database> theList = View.DatabaseList;
 
-            // An empty or null list leaves the displayed list and FilterApplied unchanged.
-            if (theList != null && theList.Count > 0) {
+            // A null list leaves the displayed list and FilterApplied unchanged.
+            if (theList != null) {
                 if (!string.IsNullOrEmpty(dbName)) {
                     //Filter based on the database name and server (names) containg the given parameter
                     theList = theList.Where(db => ((db.DatabaseName.Contains(dbName)) || (db.DatabaseServer.ServerName.Contains(dbName)))).ToList();
@@ -309,10 +309,10 @@ namespace Presenters
             List<Database> dbList = query.DatabaseList;
             Models.Query theQuery = query.Query;
 
-            // Integer division, so progress may not reach 100; for example 3 databases give steps
-            // of 33 and end at 99. More than 100 databases give a step of 0.
-            int step = 100 / dbList.Count;
-            int perc = 0;
+            // Fractional steps, rounded when reported, so any number of databases moves the
+            // progress.
+            double step = 100.0 / dbList.Count;
+            double perc = 0;
 
             foreach (Models.Database db in dbList) {
 
@@ -325,7 +325,7 @@ namespace Presenters
                     perc += step;
                     // Progress is reported before the query runs, so the status names the database
                     // now being queried.
-                    m_RunQuery.ReportProgress(perc, db);
+                    m_RunQuery.ReportProgress((int)Math.Round(perc), db);
 
                     //find the result
                     db.Result = serviceProvider.RunQuery(db, theQuery);
@@ -355,9 +355,13 @@ namespace Presenters
         }
 
         /// <summary>
-        /// Runs on completion and on cancellation alike, re-enabling the editor in both cases.
+        /// Runs on completion, on cancellation and on an error alike, re-enabling the editor in
+        /// each case; an error that stopped the run is shown.
         /// </summary>
         private void runQuery_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            if (e.Error != null) {
+                ViewManager.ViewFactory.DisplayError(string.Format("The query stopped due to the following error:\n\n{0}", e.Error.Message), "Run Query Error");
+            }
             View.EditorEnabled = true;
             View.Status = "Ready";
             View.Progress = 0;

@@ -18,8 +18,7 @@ namespace Presenters
         {
             m_ParentQueryTabView = parentQueryTabView;
 
-            // If the parent has no list, LoadedDatabases is never set, and SelectAll or SelectNone
-            // would then iterate a null list.
+            // If the parent has no list, LoadedDatabases is never set.
             if (parentQueryTabView != null && parentQueryTabView.DatabaseList != null)
             {
                 View.LoadedDatabases = new System.Collections.Generic.List<Database>();
@@ -54,17 +53,23 @@ namespace Presenters
 
         public void SelectAll()
         {
-            foreach (Database db in View.LoadedDatabases)
+            if (View.LoadedDatabases != null)
             {
-                db.Selected = true;
+                foreach (Database db in View.LoadedDatabases)
+                {
+                    db.Selected = true;
+                }
             }
         }
 
         public void SelectNone()
         {
-            foreach (Database db in View.LoadedDatabases)
+            if (View.LoadedDatabases != null)
             {
-                db.Selected = false;
+                foreach (Database db in View.LoadedDatabases)
+                {
+                    db.Selected = false;
+                }
             }
         }
     }

@@ -71,8 +71,8 @@ namespace Presenters
         /// <returns>True if valid, otherwise false</returns>
         public bool ValidateServer() {
             bool isValid = true;
-            // Assumes the plugin has a details UI; a null UI throws here, unlike GetData.
-            Server serv = UserInterface.GetServerDetails();
+            // A plugin with no details UI gives no server, which does not validate.
+            Server serv = GetData();
 
             // A fresh service for the current plugin ID, which may differ from the one that built
             // a cached UI.

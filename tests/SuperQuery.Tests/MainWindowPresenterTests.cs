@@ -100,9 +100,14 @@ namespace SuperQuery.Tests
             Assert.Equal(2, Factory.Questions.Count);
 
             Factory.Answer = true;
+            Factory.FileToSave = null;
+            m_Presenter.CloseQuery(Tab);
+            Assert.Single(m_View.ClosedTabs);
+
             Factory.FileToSave = PathOf("kept.sql");
             m_Presenter.CloseQuery(Tab);
             Assert.True(File.Exists(PathOf("kept.sql")));
+            Assert.Equal(2, m_View.ClosedTabs.Count);
         }
 
         [Fact]
@@ -125,6 +130,11 @@ namespace SuperQuery.Tests
                 saveItems.SaveItems();
                 return dialog.QueriesSelectedToSave;
             };
+            Factory.FileToSave = PathOf(Path.Combine("missing", "quit.sql"));
+            Assert.False(m_Presenter.CloseApplication());
+            Assert.StartsWith("The following error occured when saving", Factory.Errors[1]);
+            Assert.False(File.Exists(settings));
+
             Factory.FileToSave = PathOf("quit.sql");
             Assert.True(m_Presenter.CloseApplication());
             Assert.True(File.Exists(PathOf("quit.sql")));

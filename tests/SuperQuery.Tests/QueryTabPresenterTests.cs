@@ -59,6 +59,12 @@ namespace SuperQuery.Tests
             Assert.Contains("Login failed", list[1].Result.ErrorMessage);
             Assert.False(list[2].Result.QuerySucceeded);
             Assert.Equal(string.Format("No plug in with ID \"{0}\" can be loaded for this database. Query aborted", list[2].DatabaseServer.ServerID), list[2].Result.ErrorMessage);
+
+            m_Tab.LoadedQuery = new Query("SELECT 1\nGO\nSELECT 2", Query.QueryType.OTHER, -1);
+            m_Presenter.RunQueryAll();
+            WaitForTheRun();
+            Assert.Contains("CommandTimeout", Assert.Single(Factory.Errors));
+            Assert.Equal("Ready", m_Tab.Status);
         }
 
         [Fact]
@@ -194,6 +200,9 @@ namespace SuperQuery.Tests
             var lost = Lost().DatabaseServer;
             selectDatabases.LoadAvailableDatabases(lost);
             Assert.StartsWith(string.Format("No plug in with ID \"{0}\"", lost.ServerID), Factory.Errors[1]);
+
+            Assert.False(new ServerDetailsPresenter(new DialogView { ServerPluginID = lost.ServerID }).ValidateServer());
+            Assert.Equal("Please enter valid details for a Database Server connection and try again", Factory.Errors[2]);
         }
 
         [Fact]
@@ -212,6 +221,10 @@ namespace SuperQuery.Tests
             };
             m_Presenter.RemoveDatabases();
             Assert.Equal(new[] { "Stock" }, m_Tab.DisplayedDatabases.Select(db => db.DatabaseName));
+
+            var noList = new RemoveDatabases(new DialogView(), new QueryView());
+            noList.SelectAll();
+            noList.SelectNone();
         }
 
         [Fact]
