@@ -128,6 +128,10 @@ namespace WizardControl {
                 if(nextPageNumber == Wizard.NEXT_PAGE) {
                     // try to walk the list of registered pages and send the user to the first page after the current page...
                     var nextPage = (from page in this.m_Pages where page.PageNumber() > currentPageNumber orderby page.PageNumber() select page).FirstOrDefault();
+                    // with no later page there is nowhere to go, so the wizard stays on this page
+                    if(nextPage == null) {
+                        return;
+                    }
                     // set up the next page, then move it into place...
                     nextPage.InputData = outputData;
                     this.ActivePage = nextPage;
