@@ -121,7 +121,7 @@ namespace XMLProviders
                                       db.GetChildElementStringValue("ServerName"),
                                       db.GetChildElementStringValue("DBUser"),
                                       db.GetChildElementStringValue("DBPassword"),
-                                      db.GetChildElementBoolValue("WindowsAuthentication")),
+                                      db.GetChildElementBoolValue("WindowsAuthentication", false)),
                                   db.GetChildElementStringValue("DBName"));
 
                     // ToList forces the deferred query here, inside the try, so errors from the
