@@ -95,13 +95,13 @@ namespace WizardControl {
         /// supply this to the page at pageNumber as input data. 
         /// </summary>
         /// <param name="pageNumber"></param>
-        /// <param name="transferOutoutData"></param>
-        public void GotoPage(int pageNumber, bool transferOutoutData) {
+        /// <param name="transferOutputData"></param>
+        public void GotoPage(int pageNumber, bool transferOutputData) {
             // The first registered page with a matching number wins. If no page matches, nothing
             // happens.
             var page = this.m_Pages.Where(p => p.PageNumber().Equals(pageNumber)).FirstOrDefault();
             if(page != null) {
-                if(transferOutoutData) {
+                if(transferOutputData) {
                     // Input is handed over before the switch, while ActivePage is still the old
                     // page, so the new page has its input by the time PageActivated runs.
                     page.InputData = this.ActivePage == null ? null : this.ActivePage.OutputData;

@@ -225,7 +225,7 @@ namespace Presenters
             {
                 // Stays true unless the user cancels the save prompt or the save, or the save
                 // fails, in which case the tab remains open.
-                bool qDirty = true;
+                bool closeTab = true;
 
                 if (query.IsDirty)
                 {
@@ -236,15 +236,15 @@ namespace Presenters
                     {
                         // A failed or cancelled save leaves the query dirty, so the tab stays open.
                         SaveQuery(query, false);
-                        qDirty = !query.IsDirty;
+                        closeTab = !query.IsDirty;
                     }
                     else if (choice == null)
                     {
-                        qDirty = false;
+                        closeTab = false;
                     }
                 }
 
-                if (qDirty)
+                if (closeTab)
                 {
                     View.CloseQueryTab(query);
                     View.Queries.Remove(query);

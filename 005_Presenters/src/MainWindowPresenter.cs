@@ -59,10 +59,10 @@ namespace Presenters
 
             if (!string.IsNullOrEmpty(filename)) {
                 //load the file
-                QueryService query = new QueryService();
+                QueryService queryService = new QueryService();
 
                 string error;
-                Query theQuery = query.LoadQuery(filename, out error);
+                Query theQuery = queryService.LoadQuery(filename, out error);
 
                 // An error takes priority over any returned query, so a partly loaded query is
                 // never shown.
@@ -316,8 +316,7 @@ namespace Presenters
         /// </remarks>
         /// <returns>True if application can be closed, otherwise false</returns>
         public bool CloseApplication() {
-            // Despite its name, true means the application may close.
-            bool abort = true;
+            bool canClose = true;
 
             //check whether we can close or not
             int runningQueries = View.Queries.Count(q => q.EditorEnabled == false);
@@ -325,7 +324,7 @@ namespace Presenters
             if (runningQueries > 0) {
                 //Notify the user and do not allow to close
                 ViewManager.ViewFactory.DisplayError("Cannot close the application while queries are running. Make sure all queries are cancelled and try again", "Close SuperQuery");
-                abort = false;
+                canClose = false;
             } else {
                 //query whether the user wants to save open query tabs first
 
@@ -338,21 +337,21 @@ namespace Presenters
                         bool? save = SaveQuery(queryTab, false);
                         // A cancelled save dialog or a failed save stops closing.
                         if (save != true) {
-                            abort = false;
+                            canClose = false;
                         }
                     }
                 } else {
-                    abort = false;
+                    canClose = false;
                 }
             }
 
             //2. check whether we need to save the user config
-            if (abort) {
+            if (canClose) {
                 // User settings are saved only when closing goes ahead.
                 SaveUserConfiguration();
             }
 
-            return abort;
+            return canClose;
         }
 
         /// <summary>

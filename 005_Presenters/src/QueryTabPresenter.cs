@@ -303,11 +303,11 @@ namespace Presenters
 
         private void runQuery_DoWork(object sender, DoWorkEventArgs e) {
             //Get the parameters from the worker
-            dynamic query = e.Argument;
+            dynamic parms = e.Argument;
 
-            //get the list of queries to run
-            List<Database> dbList = query.DatabaseList;
-            Models.Query theQuery = query.Query;
+            //get the list of databases and the query to run on them
+            List<Database> dbList = parms.DatabaseList;
+            Models.Query theQuery = parms.Query;
 
             // Fractional steps, rounded when reported, so any number of databases moves the
             // progress.

@@ -186,15 +186,15 @@ namespace SQLProviders
                     SqlCommand command = new SqlCommand
                     { Connection = conn, CommandTimeout = timeout, Transaction = trans };
 
-                    foreach (string line in splitSql)
+                    foreach (string batch in splitSql)
                     {
                         // Split leaves empty pieces around separators at the start or end; these
                         // are skipped rather than sent.
-                        if (line.Length > 0)
+                        if (batch.Length > 0)
                         {
                             try
                             {
-                                command.CommandText = line;
+                                command.CommandText = batch;
                                 command.ExecuteNonQuery();
                             }
                             catch (Exception ex)
