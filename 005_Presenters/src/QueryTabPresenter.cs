@@ -109,9 +109,8 @@ namespace Presenters
         public void SelectSuccess() {
             if (View.DisplayedDatabases != null) {
                 foreach (Database database in View.DisplayedDatabases) {
-                    // The inner assignment is overwritten by the outer one; databases with no
-                    // result always end up unselected.
-                    database.Selected = database.Result != null && (database.Selected = database.Result.QuerySucceeded);
+                    // Databases with no result always end up unselected.
+                    database.Selected = database.Result != null && database.Result.QuerySucceeded;
                 }
             }
         }
@@ -124,7 +123,7 @@ namespace Presenters
                 foreach (Database database in View.DisplayedDatabases) {
                     // Same pattern as SelectSuccess, so a database with no result is never
                     // selected as a failure.
-                    database.Selected = database.Result != null && (database.Selected = !database.Result.QuerySucceeded);
+                    database.Selected = database.Result != null && !database.Result.QuerySucceeded;
                 }
             }
         }

@@ -25,13 +25,13 @@ namespace Presenters
 
                 foreach (Database db in parentQueryTabView.DatabaseList)
                 {
-                    Database tempDb = new Database(db);
+                    // Create a deep copy
+                    Database dbCopy = new Database(db);
                     // Every entry starts unselected so nothing is marked for removal until the
                     // user picks it.
-                    tempDb.Selected = false;
+                    dbCopy.Selected = false;
 
-                    // Create a deep copy
-                    View.LoadedDatabases.Add(new Database(tempDb));
+                    View.LoadedDatabases.Add(dbCopy);
                 }
             }
         }

@@ -23,11 +23,10 @@ namespace Presenters
 
                 foreach (Database database in parentQueryTabView.DatabaseList)
                 {
-                    // The first copy is made to clear Selected; a further copy of it is what the
-                    // view holds.
+                    // Every copy starts unselected.
                     var selectableDatabase = new Database(database);
                     selectableDatabase.Selected = false;
-                    View.LoadedDatabases.Add(new Database(selectableDatabase));
+                    View.LoadedDatabases.Add(selectableDatabase);
                 }
 
             }

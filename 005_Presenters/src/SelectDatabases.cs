@@ -55,8 +55,7 @@ namespace Presenters
             List<Database> dbList = View.AvailableDatabases;
             if (dbList != null)
             {
-                List<Database> selectedDBList = dbList.Where(db => db.Selected).ToList();
-                selectedDatabases = selectedDBList;
+                selectedDatabases = dbList.Where(db => db.Selected).ToList();
             }
 
             return selectedDatabases;
@@ -72,8 +71,7 @@ namespace Presenters
                 // Two databases count as the same when both the database name and the server name
                 // match exactly, using ordinary case-sensitive string comparison; for example,
                 // "Sales" on SRV1 hides "Sales" on SRV1 but not "sales" or "Sales" on SRV2.
-                List<Database> noExistingList = availableDatabases.Where(aDb => m_ExistingDatabases.Where(eDb => eDb.DatabaseName == aDb.DatabaseName && eDb.DatabaseServer.ServerName == aDb.DatabaseServer.ServerName).Select(eDb => aDb).Count() == 0).ToList();
-                trimmedList = noExistingList.ToList();
+                trimmedList = availableDatabases.Where(aDb => m_ExistingDatabases.Where(eDb => eDb.DatabaseName == aDb.DatabaseName && eDb.DatabaseServer.ServerName == aDb.DatabaseServer.ServerName).Count() == 0).ToList();
             }
             else if (availableDatabases != null)
             {

@@ -72,7 +72,7 @@ namespace Presenters
             // result is null.
             if (availableDatabases != null && m_ExistingDatabases != null)
             {
-                filteredDatabases = availableDatabases.Where(aDb => m_ExistingDatabases.Where(eDb => eDb.DatabaseName == aDb.DatabaseName && eDb.DatabaseServer.ServerName == aDb.DatabaseServer.ServerName).Select(db => aDb).Count() == 0).ToList();
+                filteredDatabases = availableDatabases.Where(aDb => m_ExistingDatabases.Where(eDb => eDb.DatabaseName == aDb.DatabaseName && eDb.DatabaseServer.ServerName == aDb.DatabaseServer.ServerName).Count() == 0).ToList();
             }
             else if (availableDatabases != null)
             {

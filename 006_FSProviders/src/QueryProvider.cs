@@ -77,9 +77,7 @@ namespace FSProviders {
             string dbDescription = string.Format("{0} - {1}", db.DatabaseServer.ServerName, db.DatabaseName);
             dbDescription = RemoveIllegalCharachtersFromPath(dbDescription);
 
-            string newPath = Path.Combine(directory, string.Format("{0} {1}{2}", fileNoExt, dbDescription, ext));
-
-            return newPath;
+            return Path.Combine(directory, string.Format("{0} {1}{2}", fileNoExt, dbDescription, ext));
         }
 
         private string RemoveIllegalCharachtersFromPath(string fileName) {

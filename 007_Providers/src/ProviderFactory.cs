@@ -57,23 +57,17 @@ namespace Providers
         public static ISavedDatabasesProvider CreateSavedDatabasesProvider()
         {
             // Returns null when the assembly cannot be loaded or holds no matching type.
-            ISavedDatabasesProvider savedDatabasesProvider = (ISavedDatabasesProvider)LoadProviderAssembly(SaveDatabasesProviderAssembly, typeof(ISavedDatabasesProvider));
-
-            return savedDatabasesProvider;
+            return (ISavedDatabasesProvider)LoadProviderAssembly(SavedDatabasesProviderAssembly, typeof(ISavedDatabasesProvider));
         }
 
         public static IQueryProvider CreateQueryProvider()
         {
-            IQueryProvider queryProvider = (IQueryProvider)LoadProviderAssembly(QueryProviderAssembly, typeof(IQueryProvider));
-
-            return queryProvider;
+            return (IQueryProvider)LoadProviderAssembly(QueryProviderAssembly, typeof(IQueryProvider));
         }
         
         public static IUserConfigurationProvider CreateUserConfigurationProvider()
         {
-            IUserConfigurationProvider userConfigurationProvider = (IUserConfigurationProvider)LoadProviderAssembly(UserConfigurationProviderAssembly, typeof(IUserConfigurationProvider));
-
-            return userConfigurationProvider;
+            return (IUserConfigurationProvider)LoadProviderAssembly(UserConfigurationProviderAssembly, typeof(IUserConfigurationProvider));
         }
 
         private static string UserConfigurationProviderAssembly
@@ -91,7 +85,7 @@ namespace Providers
             }
         }
 
-        private static string SaveDatabasesProviderAssembly
+        private static string SavedDatabasesProviderAssembly
         {
             get
             {
@@ -178,7 +172,7 @@ namespace Providers
                 m_ServerProviders = pluginLoader.LoadServerPlugins(PluginPath);
             }
 
-            return m_ServerProviders != null ? true : false;
+            return m_ServerProviders != null;
         }
     }
 }

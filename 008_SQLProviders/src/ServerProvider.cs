@@ -122,7 +122,7 @@ namespace SQLProviders
                     }
                     else
                     {
-                        queryResult = new QueryResult((object)null, errorMsg, database.DatabaseId);
+                        queryResult = new QueryResult(null, errorMsg, database.DatabaseId);
                     }
                 }
                 else if (typeOfQuery == Query.QueryType.OTHER)

@@ -50,8 +50,7 @@ namespace SQLProviders.UI
             // bool.ToString stores "True" or "False".
             connInfo.Add("WindowsAuthentication", WindowsAuthentication.ToString());
 
-            var boo = new Models.Server(ServerName, ServerProvider.ServerID, connInfo);
-            return boo;
+            return new Models.Server(ServerName, ServerProvider.ServerID, connInfo);
         }
 
         public string ServerName
