@@ -26,8 +26,8 @@ namespace WizardControl {
 
 
         /// <summary>
-        /// These are sentinel results of NextPageNumber, so real pages should not use these
-        /// numbers.
+        /// NEXT_PAGE is a sentinel result of NextPageNumber, so real pages should not use it as
+        /// their number. FINISH_PAGE is the number of the page the wizard finishes on.
         /// </summary>
         public const int FINISH_PAGE = -1;
         public const int NEXT_PAGE = 0;

@@ -99,8 +99,8 @@ namespace SuperQuery.UserControls.AddDatabaseWizard
 
         public int PageNumber()
         {
-            // ServerDetailsPage.NextPageNumber returns this same -1 to reach this page.
-            return -1;
+            // ServerDetailsPage.NextPageNumber returns this same FINISH_PAGE to reach this page.
+            return WizardControl.Wizard.FINISH_PAGE;
         }
 
         public string PageCaption()

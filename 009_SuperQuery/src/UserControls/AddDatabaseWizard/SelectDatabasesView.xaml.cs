@@ -72,7 +72,7 @@ namespace SuperQuery.UserControls.AddDatabaseWizard
 
         public int PageNumber()
         {
-            return -1;
+            return WizardControl.Wizard.FINISH_PAGE;
         }
 
         public string PageCaption()

@@ -108,8 +108,8 @@ namespace SuperQuery.UserControls.AddDatabaseWizard
 
         public int NextPageNumber()
         {
-            // This matches the -1 that SelectDatabasesPage reports as its PageNumber.
-            return -1;
+            // This matches the FINISH_PAGE that SelectDatabasesPage reports as its PageNumber.
+            return WizardControl.Wizard.FINISH_PAGE;
         }
 
         public void PageActivated()

@@ -85,7 +85,7 @@ namespace SuperQuery.UserControls.AddDatabaseWizard
 
         public int NextPageNumber()
         {
-            return -1;
+            return WizardControl.Wizard.FINISH_PAGE;
         }
 
         public void PageActivated()
