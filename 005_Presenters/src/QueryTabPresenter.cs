@@ -69,7 +69,7 @@ namespace Presenters
         /// <summary>
         /// Stops the current query from running if it is currently running
         /// </summary>
-           public void StopQuery() {
+        public void StopQuery() {
             // Does nothing unless a query is running on this tab.
             if (m_RunQuery != null && m_RunQuery.IsBusy) {
                 //Cancel the thread

@@ -113,7 +113,7 @@ namespace SuperQuery.UserControls
             // own equality.
             set
             {
-                 if (this.DatabaseList.Contains(value))
+                if (this.DatabaseList.Contains(value))
                 {
                     this.grdDatabases.SelectedItem = value;
                 }
